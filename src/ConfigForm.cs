@@ -36,7 +36,7 @@ namespace 预填单程序
             Text = "打印格式：" + receipt.ReceiptName;
             ClientSize = new Size(640, 360);
 
-            _Grid = new DataGridView() { Left = 12, Top = 12, Width = 616, Height = 280, AllowUserToAddRows = false, AllowUserToDeleteRows = false };
+            _Grid = new DataGridView() { Left = 12, Top = 12, Width = 616, Height = 280, AllowUserToAddRows = false, AllowUserToDeleteRows = false, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill };
             foreach (string header in new string[] { "名称", "类型", "横坐标", "纵坐标", "宽度", "高度", "字号" })
             {
                 _Grid.Columns.Add(header, header);
