@@ -6,6 +6,6 @@ if ! command -v cupsd >/dev/null || [ ! -e /usr/lib/cups/backend/cups-pdf ]; the
     apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y cups printer-driver-cups-pdf
 fi
 pgrep -x cupsd >/dev/null || cupsd
-until lpstat -r >/dev/null 2>&1; do sleep 1; done
+until lpstat -r | grep -q "scheduler is running"; do sleep 1; done
 lpadmin -p PDF -E -v cups-pdf:/ -m lsb/usr/cups-pdf/CUPS-PDF_opt.ppd
 lpadmin -d PDF
