@@ -53,7 +53,13 @@ namespace 预填单程序
             print_button.Click += PrintButton_Click;
             Controls.Add(print_button);
             Button config_button = new Button() { Text = "打印格式", Left = 210, Top = top + 8, Visible = receipt.ShowConfigButton };
-            config_button.Click += delegate { new ConfigForm(_Receipt).ShowDialog(this); };
+            config_button.Click += delegate
+            {
+                using (ConfigForm config_form = new ConfigForm(_Receipt))
+                {
+                    config_form.ShowDialog(this);
+                }
+            };
             Controls.Add(config_button);
             ClientSize = new Size(380, top + 48);
         }
