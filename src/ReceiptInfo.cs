@@ -168,7 +168,10 @@ namespace 预填单程序
 
                     }
                 }
+                drawFont.Dispose();
             }
+            drawBush.Dispose();
+            sf.Dispose();
         }
 
         /// <summary>
