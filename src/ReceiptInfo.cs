@@ -136,7 +136,7 @@ namespace 预填单程序
             // area rather than the paper edge.
             float x = XOffset;
             float y = YOffset;
-            SolidBrush drawBush = new SolidBrush(Color.Black);
+            SolidBrush drawBrush = new SolidBrush(Color.Black);
             StringFormat sf = new StringFormat();
             sf.LineAlignment = StringAlignment.Center;
             sf.Alignment = StringAlignment.Near;
@@ -153,24 +153,24 @@ namespace 预填单程序
                     if (item.width > 0 && item.height > 0)
                     {
                         RectangleF r = new RectangleF(item.xpos - x, item.ypos - y, item.width, item.height);
-                        g.DrawString(item.value, drawFont, drawBush, r, sf);
+                        g.DrawString(item.value, drawFont, drawBrush, r, sf);
                     }
                     else if (item.xpos > 0 && item.ypos > 0)
                     {
                         if (item.type == 1)
                         {
-                            g.DrawString(item.value, drawFont, drawBush, item.xpos - x, item.ypos - y);
+                            g.DrawString(item.value, drawFont, drawBrush, item.xpos - x, item.ypos - y);
                         }
                         else if (item.type == 2 && item.value == "1")
                         {
-                            g.DrawString("√", drawFont, drawBush, item.xpos - x, item.ypos - y);
+                            g.DrawString("√", drawFont, drawBrush, item.xpos - x, item.ypos - y);
                         }
 
                     }
                 }
                 drawFont.Dispose();
             }
-            drawBush.Dispose();
+            drawBrush.Dispose();
             sf.Dispose();
         }
 
@@ -254,7 +254,7 @@ namespace 预填单程序
         /// <param name="value">要素值</param>
         public void SetValue(string name, string value)
         {
-            bool flag = false;
+            bool found = false;
             foreach (ItemInfo item in ItemList)
             {
                 // The match is case-sensitive and culture-aware; only the first item with the name
@@ -265,12 +265,12 @@ namespace 预填单程序
                     // The text is updated too, so a later SaveConfig writes the entered value as
                     // the item's Text.
                     item.text = value;
-                    flag = true;
+                    found = true;
                     break;
                 }
             }
             // An unknown name throws instead of being ignored, unlike SetConfig.
-            if (!flag)
+            if (!found)
             {
                 throw new Exception("要素名称：" + name + " 没有找到！");
             }
