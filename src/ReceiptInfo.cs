@@ -126,8 +126,8 @@ namespace 预填单程序
 
             // Any value above zero turns the option on; a missing node throws, and non-numeric
             // text makes Convert throw.
-            this._ShowConfigButton = Convert.ToInt32(doc.SelectSingleNode("Config/系统配置/打印格式按钮").InnerText) > 0 ? true : false;
-            this._ShowDefaultValue = Convert.ToInt32(doc.SelectSingleNode("Config/系统配置/凭证默认值").InnerText) > 0 ? true : false;
+            this._ShowConfigButton = Convert.ToInt32(doc.SelectSingleNode("Config/系统配置/打印格式按钮").InnerText) > 0;
+            this._ShowDefaultValue = Convert.ToInt32(doc.SelectSingleNode("Config/系统配置/凭证默认值").InnerText) > 0;
         }
 
         public void Print(Graphics g)
